@@ -40,7 +40,7 @@ namespace Patagames.Pdf.Net.Controls.WinForms.ToolBars
 
 	public class PdfToolStripPages : PdfToolStrip
 	{
-		readonly ToolStripTextBox page = new ToolStripTextBox { Width = 40 };
+		readonly ToolStripTextBox page = new ToolStripTextBox { AutoSize = false, Width = 40 };
 
 		public PdfToolStripPages()
 		{
