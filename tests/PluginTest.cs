@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using pdfmod;
@@ -27,6 +28,8 @@ public abstract class PluginTest : IDisposable
 	protected T Part<T>() => Plugin.Controls.OfType<T>().Single();
 
 	protected PdfViewer Viewer => Part<PdfViewer>();
+
+	protected ContextMenuStrip Menu => (ContextMenuStrip)typeof(PdfiumPlugin).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin);
 
 	public void Dispose() => Form.Dispose();
 

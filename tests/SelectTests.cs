@@ -28,7 +28,7 @@ public class SelectTests : PluginTest
 	public void RightClickMenuCopiesAndSelectsAll()
 	{
 		Pdf.LoadPdf(Three);
-		ContextMenuStrip menu = (ContextMenuStrip)typeof(pdfmod.PdfiumPlugin).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin);
+		ContextMenuStrip menu = Menu;
 		void RightClick()
 		{
 			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
