@@ -885,8 +885,10 @@ namespace pdfmod
 				//It can be landscape
 				
 				//Size of a paper to print a pdf page
-				System.Drawing.Size paperSize = new System.Drawing.Size((int)(e.Graphics.DpiX * e.PageSettings.PrintableArea.Width / 100f),
-				                                        (int)(e.Graphics.DpiY * e.PageSettings.PrintableArea.Height / 100f));
+				// Mono leaves PrintableArea empty: there the whole page counts as printable.
+				RectangleF printableArea = e.PageSettings.PrintableArea.IsEmpty ? (RectangleF)e.PageBounds : e.PageSettings.PrintableArea;
+				System.Drawing.Size paperSize = new System.Drawing.Size((int)(e.Graphics.DpiX * printableArea.Width / 100f),
+				                                        (int)(e.Graphics.DpiY * printableArea.Height / 100f));
 				// PDF sizes are in points of 1/72 inch: 612 points at 600 dpi gives 5100 pixels.
 				System.Drawing.Size pageSize = new System.Drawing.Size((int)(pdfViewer1.Document.Pages[pageForPrint].Width / 72f * e.Graphics.DpiX),
 				                                       (int)(pdfViewer1.Document.Pages[pageForPrint].Height / 72f * e.Graphics.DpiY));
@@ -927,7 +929,7 @@ namespace pdfmod
 					
 					((Bitmap)bmp.Image).SetResolution(e.Graphics.DpiX, e.Graphics.DpiY);
 
-					e.Graphics.DrawImageUnscaled(bmp.Image, (int)e.PageSettings.PrintableArea.X, (int)e.PageSettings.PrintableArea.Y);
+					e.Graphics.DrawImageUnscaled(bmp.Image, (int)printableArea.X, (int)printableArea.Y);
 				}
 				
 				// Printing stops after ToPage. With FromPage 2 and ToPage 4, indices 1, 2 and 3

@@ -18,15 +18,6 @@ public class ExportTests : PluginTest
 			}
 	}
 
-	static bool ContainsDark(Bitmap image)
-	{
-		for (int y = 0; y < image.Height; y += 2)
-			for (int x = 0; x < image.Width; x += 2)
-				if (image.GetPixel(x, y).R < 100)
-					return true;
-		return false;
-	}
-
 	[Fact]
 	public void TextFileHoldsThePagesInOrder()
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -32,6 +33,15 @@ public abstract class PluginTest : IDisposable
 	protected ContextMenuStrip Menu => (ContextMenuStrip)typeof(PdfiumPlugin).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin);
 
 	public void Dispose() => Form.Dispose();
+
+	protected static bool ContainsDark(Bitmap image)
+	{
+		for (int y = 0; y < image.Height; y += 2)
+			for (int x = 0; x < image.Width; x += 2)
+				if (image.GetPixel(x, y).R < 100)
+					return true;
+		return false;
+	}
 
 	// A PDF 1.4 with one line of Helvetica on each page ("" for a page without text) and the given
 	// info dictionary, written with a correct xref table.
