@@ -40,10 +40,12 @@ namespace Patagames.Pdf.Net.Controls.WinForms.ToolBars
 
 	public class PdfToolStripPages : PdfToolStrip
 	{
-		readonly ToolStripTextBox page = new ToolStripTextBox { AutoSize = false, Width = 40 };
+		readonly ToolStripTextBox page = new ToolStripTextBox();
 
 		public PdfToolStripPages()
 		{
+			// Mono's toolstrip otherwise shrinks the text box to nothing.
+			page.TextBox.MinimumSize = new System.Drawing.Size(40, 0);
 			Items.AddRange(new ToolStripItem[] {
 				Acting(new ToolStripButton("|<"), v => Go(v, 0)),
 				Acting(new ToolStripButton("<"), v => Go(v, v.CurrentIndex - 1)),
