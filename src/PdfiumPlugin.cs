@@ -99,6 +99,10 @@ namespace pdfmod
 				components.Dispose();
 			}
 			base.Dispose(disposing);
+			if (disposing && unicodeFilenameStream != null)
+			{
+				unicodeFilenameStream.Close();
+			}
 		}
 
 		private void InitializeComponent()
@@ -307,8 +311,12 @@ namespace pdfmod
 		/// </summary>
 		public int LoadPdfWithPassword(string inputPath, string password)
 		{
-			// The field is cleared on every load, so it only ever refers to a stream opened by
-			// this call.
+			// The stream of the previous load is closed and the field cleared on every load, so it
+			// only ever refers to a stream opened by this call.
+			if (unicodeFilenameStream != null)
+			{
+				unicodeFilenameStream.Close();
+			}
 			unicodeFilenameStream = null;
 			try 
 			{
@@ -330,10 +338,10 @@ namespace pdfmod
 				if (error.ErrorCode == 123u) 
 				{ // this error code returned if filename contains unicode characters. Lets try to load it using FileStream
 					// On success this stream stays open and is kept in unicodeFilenameStream. It
-					// is closed only on the failure returns below.
-					unicodeFilenameStream = File.OpenRead(inputPath);
+					// is closed on the failure returns below and by the next load.
 					try 
 					{
+						unicodeFilenameStream = File.OpenRead(inputPath);
 						pdfViewer1.LoadDocument(unicodeFilenameStream, password);
 					} 
 					catch
@@ -788,6 +796,7 @@ namespace pdfmod
 		private void contextMenuStrip1_Opening(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			copyToolStripMenuItem.Enabled = CanCopy();
+			selectAllToolStripMenuItem.Enabled = pdfViewer1.Document != null;
 		}
 		
 		#region Printdialog
@@ -952,11 +961,16 @@ namespace pdfmod
 			{
 				pd.Print();
 			}
+			printDialog.Dispose();
+			pd.Dispose();
 		}
 		#endregion
 		
 		private void pdfViewer1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
+			if (this.pdfViewer1.Document == null) {
+				return;
+			}
 			int index = this.pdfViewer1.CurrentIndex;
 			if (e.KeyCode == Keys.Next) {
 				index++;

@@ -27,7 +27,6 @@ public class SelectTests : PluginTest
 	[Fact]
 	public void RightClickMenuCopiesAndSelectsAll()
 	{
-		Pdf.LoadPdf(Three);
 		ContextMenuStrip menu = Menu;
 		void RightClick()
 		{
@@ -36,6 +35,11 @@ public class SelectTests : PluginTest
 			Assert.True(menu.Visible);
 			Assert.Equal(Plugin.PointToScreen(new Point(40, 50)), menu.Location);
 		}
+		// Without a document there is nothing to select.
+		RightClick();
+		Assert.False(menu.Items[1].Enabled);
+		menu.Close();
+		Pdf.LoadPdf(Three);
 		RightClick();
 		Assert.False(menu.Items[0].Enabled);
 		menu.Items[1].PerformClick();
