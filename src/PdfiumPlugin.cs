@@ -23,12 +23,12 @@ namespace pdfmod
 		private static Color TEXT_SELECT_COLOR = System.Drawing.Color.FromArgb(120, 51, 102, 153);
 		private static Color HIGHLIGHT_COLOR = Color.FromArgb(150, 255, 255, 0);
 		/// <summary>
-		/// Zoom values are scale factors, not percents: 8f is 800% and 0.0833f is 8.33%, the two
+		/// Zoom values are scale factors: 8f is 800% and 0.0833f is 8.33%, the two
 		/// ends of the ZoomLevel list below.
 		/// </summary>
-		const float MAX_ZOOM_PERCENT = 8f;
-		const float MIN_ZOOM_PERCENT = 0.0833f;
-		const float ZOOM_PERCENT_100 = 1f;
+		const float MAX_ZOOM = 8f;
+		const float MIN_ZOOM = 0.0833f;
+		const float ZOOM_100 = 1f;
 		/// <summary>
 		/// Each zoom step adds or removes 0.2 of the factor, so 1.0 becomes 1.2, and 7.9 is capped
 		/// at 8.0.
@@ -747,19 +747,19 @@ namespace pdfmod
 			// SizeMode switches to Zoom first, so the Zoom value takes effect instead of a fit
 			// mode.
 			pdfViewer1.SizeMode= SizeModes.Zoom;
-			pdfViewer1.Zoom = Math.Min(pdfViewer1.Zoom + ZOOM_DELTA, MAX_ZOOM_PERCENT);
+			pdfViewer1.Zoom = Math.Min(pdfViewer1.Zoom + ZOOM_DELTA, MAX_ZOOM);
 		}
 		
 		public void ZoomOut() 
 		{
 			pdfViewer1.SizeMode= SizeModes.Zoom;
-			pdfViewer1.Zoom = Math.Max(pdfViewer1.Zoom - ZOOM_DELTA, MIN_ZOOM_PERCENT);
+			pdfViewer1.Zoom = Math.Max(pdfViewer1.Zoom - ZOOM_DELTA, MIN_ZOOM);
 		}
 		
 		public void Zoom100() 
 		{ // Restore to Zoom 100
 			pdfViewer1.SizeMode= SizeModes.Zoom;
-			pdfViewer1.Zoom = ZOOM_PERCENT_100;
+			pdfViewer1.Zoom = ZOOM_100;
 		}
 		
 		public void ZoomFit() 
