@@ -814,24 +814,24 @@ namespace pdfmod
 		}
 		
 		/// <summary>
-		/// The result keeps the page's aspect ratio and makes one side equal fitSize. The variable
-		/// "height" actually holds the width. For a 600x800 page in 1000x1000, the result is
-		/// 750x1000. For an 800x600 page, 1333 exceeds 1000, so the result is 1000x750.
+		/// The result keeps the page's aspect ratio and makes one side equal fitSize. For a
+		/// 600x800 page in 1000x1000, the result is 750x1000. For an 800x600 page, 1333 exceeds
+		/// 1000, so the result is 1000x750.
 		/// </summary>
 		private System.Drawing.SizeF GetRenderSize(System.Drawing.Size pageSize, System.Drawing.Size fitSize)
 		{
 			//Calculate optimal size to render a pdf page to fit it size (fitSize)
-			double w = (double)pageSize.Width;
-			double h = (double)pageSize.Height;
-			double maxHeight = (double)fitSize.Height;
+			double w = pageSize.Width;
+			double h = pageSize.Height;
+			double height = fitSize.Height;
 			
-			double height = w * maxHeight / h;
-			if (height > fitSize.Width)
+			double width = w * height / h;
+			if (width > fitSize.Width)
 			{
-				height = (float)fitSize.Width;
-				maxHeight = h * height / w;
+				width = fitSize.Width;
+				height = h * width / w;
 			}
-			return new System.Drawing.SizeF((float)height, (float)maxHeight);
+			return new System.Drawing.SizeF((float)width, (float)height);
 		}
 		
 		public void ShowPrintDialog() 
