@@ -895,7 +895,7 @@ namespace pdfmod
 				
 				//Size of a paper to print a pdf page
 				// Mono leaves PrintableArea empty: there the whole page counts as printable.
-				RectangleF printableArea = e.PageSettings.PrintableArea.IsEmpty ? (RectangleF)e.PageBounds : e.PageSettings.PrintableArea;
+				RectangleF printableArea = e.PageSettings.PrintableArea.IsEmpty ? e.PageBounds : e.PageSettings.PrintableArea;
 				System.Drawing.Size paperSize = new System.Drawing.Size((int)(e.Graphics.DpiX * printableArea.Width / 100f),
 				                                        (int)(e.Graphics.DpiY * printableArea.Height / 100f));
 				// PDF sizes are in points of 1/72 inch: 612 points at 600 dpi gives 5100 pixels.
