@@ -805,12 +805,12 @@ namespace pdfmod
 			// This is the rotation applied on top of the page's own rotation, wrapped into 0..3.
 			// For example, Rotation 90 (1) with OriginalRotation 270 (3) gives -2, which becomes
 			// 2, or 180.
-			int num = (int)pdfPage.Rotation - (int)pdfPage.OriginalRotation;
-			if (num < 0)
+			int rotation = (int)pdfPage.Rotation - (int)pdfPage.OriginalRotation;
+			if (rotation < 0)
 			{
-				num = 4 + num;
+				rotation = 4 + rotation;
 			}
-			return (PageRotate)num;
+			return (PageRotate)rotation;
 		}
 		
 		/// <summary>
